@@ -110,6 +110,11 @@ public class MainController2 : MonoBehaviour {
 	private Texture2D m_texCapturedFrame;
 	private Vector2 m_maxPhotoStorageSize = new Vector2(400.0f, 600.0f);
 
+	// news message shown over the current screen
+	private string m_messageText;
+	private string m_messageUrl;
+	private Texture2D m_messageImage;
+
 	
 	// Use this for initialization
 	void Start () {
@@ -178,6 +183,12 @@ public class MainController2 : MonoBehaviour {
 			{
 				StartCoroutine(_SaveCapturedFrame_Android());
 			}
+		}
+
+		if (m_messageImage != null)
+		{
+			_Update_Message();
+			return;
 		}
 
 		if (MoreCoolApps.IsVisible() == true)
@@ -379,6 +390,58 @@ public class MainController2 : MonoBehaviour {
 			m_slotsView.m_inAppPurchaseView.DrawUI();
 			_DrawCounterBox(screen);
 		}
+
+		if (m_messageImage != null)
+		{
+			_DrawMessage();
+		}
+	}
+
+	//
+	// news message
+	//
+
+	public void ShowMessage(string message, string url, Texture2D image)
+	{
+		m_messageText = message;
+		m_messageUrl = url;
+		m_messageImage = image;
+
+		MoreCoolApps.Enable(false);
+	}
+
+	private void _Update_Message()
+	{
+		// the next tap closes the message, and opens its url if it lands on the image
+		if (Input.GetMouseButtonDown(0))
+		{
+			Vector2 touchPosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			if (_GetMessageImageRect().Contains(touchPosition) == true)
+			{
+				Application.OpenURL(m_messageUrl);
+			}
+
+			m_messageImage = null;
+			MoreCoolApps.Enable(true);
+		}
+	}
+
+	private Rect _GetMessageImageRect()
+	{
+		Rect screen = ScreenHelper.screen;
+		Vector2 size = TextureResize.ResizeToMaxSize(new Vector2(screen.width * 0.8f, screen.height * 0.6f), new Vector2(m_messageImage.width, m_messageImage.height));
+		return new Rect(screen.x + screen.width * 0.5f - size.x * 0.5f, screen.y + screen.height * 0.45f - size.y * 0.5f, size.x, size.y);
+	}
+
+	private void _DrawMessage()
+	{
+		_DrawFullScreenMask(0.8f);
+
+		Rect imageRect = _GetMessageImageRect();
+		GUI.DrawTexture(imageRect, m_messageImage);
+
+		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
+		GUI.Label(new Rect(ScreenHelper.screen.x, imageRect.y + imageRect.height, ScreenHelper.screen.width, ScreenHelper.screen.height * 0.1f), m_messageText);
 	}
 
 	//
@@ -1126,7 +1189,7 @@ public class MainController2 : MonoBehaviour {
 			{
 				Debug.Log("FB POST NOT ENOUGH PERMISSIONS TO PUBLISH");
 				string[] permissions = new string[]{"publish_actions", "publish_stream"};
-				FacebookAndroid.reauthorizeWithPublishPermissions(permissions, FacebookSessionDefaultAudience.Everyone);
+				FacebookAndroid.reauthorizeWithPublishPermissions(permissions, FacebookSessionDefaultAudience.EVERYONE);
 			}
 			else
 			{

@@ -117,7 +117,7 @@ public class _CheckForNewStuff : MonoBehaviour {
             GameObject cameraObject = GameObject.Find("Main Camera");
             if (cameraObject != null)
             {
-                MainController mainControllerScript = (MainController)(cameraObject.GetComponent( typeof(MainController) ));
+                MainController2 mainControllerScript = (MainController2)(cameraObject.GetComponent( typeof(MainController2) ));
                 if (mainControllerScript != null)
                 {
                     PlayerPrefs.SetString("lastShownMessageId", m_lastShownMessageId);
@@ -126,7 +126,7 @@ public class _CheckForNewStuff : MonoBehaviour {
                 }
                 else
                 {
-                    Debug.LogError("_CheckForNewStuff::_DownloadMessageImage -> failed to show message: cannot find script 'MainController' attached to 'Main Camera'!");
+                    Debug.LogError("_CheckForNewStuff::_DownloadMessageImage -> failed to show message: cannot find script 'MainController2' attached to 'Main Camera'!");
                 }
             }
             else
