@@ -27,9 +27,11 @@ namespace UnityEngine
 		public GUIStyle label = new GUIStyle();
 	}
 
-	/// <summary>One thing drawn this frame: a texture (Text is its name) or a label (Texture is null).</summary>
+	/// <summary>One thing drawn this frame: a texture (Text is its name) or a label.</summary>
 	public class GuiItem
 	{
+		public bool IsLabel;
+		public bool WithTexCoords;
 		public Texture Texture;
 		public string Text;
 		public Rect Rect;
@@ -46,9 +48,14 @@ namespace UnityEngine
 		public static int depth;
 		public static GUISkin skin = new GUISkin();
 
-		public static void DrawTexture(Rect position, Texture image) { _Record(position, image, image != null ? image.name : "null"); }
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { DrawTexture(position, image); }
-		public static void Label(Rect position, string text) { _Record(position, null, text); }
+		public static void DrawTexture(Rect position, Texture image) { _Record(position, image, image != null ? image.name : "null", false); }
+		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
+		{
+			DrawTexture(position, image);
+			if (s_items.Count > 0 && color.a > 0f)
+				s_items[s_items.Count - 1].WithTexCoords = true;
+		}
+		public static void Label(Rect position, string text) { _Record(position, null, text, true); }
 
 		public static void BeginGroup(Rect position)
 		{
@@ -72,14 +79,14 @@ namespace UnityEngine
 			depth = 0;
 		}
 
-		static void _Record(Rect r, Texture texture, string text)
+		static void _Record(Rect r, Texture texture, string text, bool isLabel)
 		{
 			if (color.a <= 0f)
 				return;
 			Vector3 center = matrix.MultiplyPoint(new Vector3(s_groupOffset.x + r.x + r.width * 0.5f, s_groupOffset.y + r.y + r.height * 0.5f, 0));
 			float w = r.width * (float)Math.Sqrt(matrix.m00 * matrix.m00 + matrix.m10 * matrix.m10);
 			float h = r.height * (float)Math.Sqrt(matrix.m01 * matrix.m01 + matrix.m11 * matrix.m11);
-			s_items.Add(new GuiItem { Texture = texture, Text = text, Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h) });
+			s_items.Add(new GuiItem { IsLabel = isLabel, Texture = texture, Text = text, Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h) });
 		}
 	}
 
