@@ -150,6 +150,8 @@ public static class Program
 
 	static void _Print(GuiItem item)
 	{
+		if (item.Rect.x >= Screen.width || item.Rect.y >= Screen.height || item.Rect.x + item.Rect.width <= 0 || item.Rect.y + item.Rect.height <= 0)
+			return;
 		string what = item.IsLabel ? "label \"" + item.Text + "\"" : "texture " + (item.Text.Length > 0 ? item.Text : "unnamed");
 		Console.WriteLine(what + " " + _I(item.Rect.x) + " " + _I(item.Rect.y) + " " + _I(item.Rect.width) + " " + _I(item.Rect.height));
 	}

@@ -160,7 +160,8 @@ public class MainController2 : MonoBehaviour {
 		m_patternSelectionView.Initialize(this);
 		m_publicGalleryView.Initialize(this);
 
-		_EnterState(State.MENU);
+		// the tutorial is shown until it has been passed once
+		_EnterState(PlayerPrefs.GetInt("tutorial_passed", 0) == 1 ? State.MENU : State.TUTORIAL);
 
 		// ask for more reviews
 		_AskForReview();

@@ -13,13 +13,13 @@ public static class EtceteraAndroidManager
 
 	internal static void Show(params string[] buttons) { s_openAlerts.Add(buttons); }
 
-	/// <summary>The host's part: the user taps a button of the newest open alert that has it.</summary>
+	/// <summary>The host's part: the user taps a button of the newest open alert, the one on top.</summary>
 	public static bool Answer(string button)
 	{
-		int index = s_openAlerts.FindLastIndex(b => Array.IndexOf(b, button) >= 0);
-		if (index < 0)
+		int index = s_openAlerts.Count - 1;
+		if (index < 0 || Array.IndexOf(s_openAlerts[index], button) < 0)
 		{
-			Console.WriteLine("[alert] no open alert has the button " + button);
+			Console.WriteLine("[alert] " + (index < 0 ? "no alert is open" : "the open alert has no button " + button));
 			return false;
 		}
 		s_openAlerts.RemoveAt(index);
