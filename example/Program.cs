@@ -146,6 +146,7 @@ public static class Program
 		}
 		if (previous != null)
 			_Print(previous);
+		Console.WriteLine("end");
 	}
 
 	static void _Print(GuiItem item)
