@@ -20,7 +20,7 @@ public static class Scenes
 		{ "m_takePhotoLogo", new[] { 300, 100 } }, { "m_progressBorder", new[] { 200, 30 } }, { "m_progressFiller", new[] { 200, 30 } },
 		{ "m_unlockDiscount", new[] { 600, 100 } }, { "m_title", new[] { 300, 60 } }, { "m_likeButton", new[] { 120, 120 } },
 		{ "m_likeSelectedButton", new[] { 120, 120 } }, { "m_shareFBButton", new[] { 120, 120 } }, { "m_removeButton", new[] { 80, 80 } },
-		{ "m_likeShadow", new[] { 100, 100 } }, { "m_loadingWheel", new[] { 256, 256 } }, { "m_moreCoolAppsButton", new[] { 200, 200 } },
+		{ "m_likeShadow", new[] { 100, 100 } }, { "m_loadingWheel", new[] { 256, 256 } }, { "m_moreCoolAppsButton", new[] { 120, 120 } },
 		{ "m_moreCoolAppsButtonBlank", new[] { 400, 400 } }, { "m_topTitle", new[] { 400, 80 } },
 		{ "m_mainBackground", new[] { 1536, 2048 } }, { "m_startButton", new[] { 600, 150 } }, { "m_headGuidelines", new[] { 1536, 2048 } },
 		{ "m_analysingBackground", new[] { 1536, 2048 } }, { "m_resultBackground", new[] { 1536, 2048 } },

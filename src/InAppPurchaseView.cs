@@ -320,7 +320,7 @@ public class InAppPurchaseView {
 		GoogleIABManager.billingSupportedEvent += _OnBillingSupported;
 		GoogleIABManager.billingNotSupportedEvent += _OnBillingNotSupported;
 		GoogleIABManager.purchaseSucceededEvent += _OnPurchaseSucceeded;
-		GoogleIABManager.consumePurchaseFailedEvent += _OnPurchaseFailed;
+		GoogleIABManager.purchaseFailedEvent += _OnPurchaseFailed;
 		GoogleIABManager.queryInventorySucceededEvent += _OnQueryInventorySucceeded;
 		GoogleIABManager.queryInventoryFailedEvent += _OnQueryInventoryFailed;
 

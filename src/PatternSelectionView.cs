@@ -579,8 +579,8 @@ public class PatternSelectionView
 							{
 								_EnterState(State.PATTERN_SELECTED);
 							}
-							// Returning here leaves m_scrollInProgress true and skips the page
-							// clamp and snap below.
+							// The drag ends here; returning skips the page clamp and snap below.
+							m_scrollInProgress = false;
 							return;
 						}
 					}

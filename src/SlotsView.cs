@@ -334,6 +334,15 @@ public class SlotsView
                 }
             }
         }
+
+        // the more-slots button takes the place after the last slot
+        GUI.DrawTexture(_GetMoreSlotsButtonRect(), m_moreSlotsBigButton);
+    }
+
+    private Rect _GetMoreSlotsButtonRect()
+    {
+        Vector2 buttonSize = TextureResize.ResizeToMaxSize(slotBoxSize, new Vector2(m_moreSlotsBigButton.width, m_moreSlotsBigButton.height));
+        return new Rect(m_slotViewRect.x + m_slotViewRect.height * 0.05f + m_availableSlots * (m_slotViewRect.height * 0.56f) - m_scrollValue.x + slotBoxSize.x * 0.5f - buttonSize.x * 0.5f, m_slotViewRect.y + m_slotViewRect.height * 0.075f + slotBoxSize.y * 0.5f - buttonSize.y * 0.5f, buttonSize.x, buttonSize.y);
     }
 
 
@@ -468,6 +477,11 @@ public class SlotsView
                             _EnterState(State.YOUR_STATS);
                             break;
                         }
+                    }
+
+                    if (_GetMoreSlotsButtonRect().Contains(touchPosition))
+                    {
+                        PopPurchaseWindow(true);
                     }
 
                 }
