@@ -12,34 +12,41 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		if (args.Length < 1)
 		{
 			Console.Error.WriteLine("usage: example beard|lookalike|wobble [--admin]");
 			return 2;
 		}
-		Scenes.Build(args[0], args.Contains("--admin"));
-		_Run(1.0f);
-
+		Start(args[0], args.Contains("--admin"));
 		string line;
-		while ((line = Console.ReadLine()) != null)
-		{
-			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0 || words[0].StartsWith("#"))
-				continue;
-			if (words[0] == "quit")
-				break;
-			try
-			{
-				_Command(words[0], words.Skip(1).ToArray(), line.Trim().Substring(words[0].Length).Trim());
-			}
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
-			{
-				Console.WriteLine("? " + line.Trim() + " (tap X Y, drag X1 Y1 X2 Y2, pinch X1 Y1 X2 Y2 TO_X1 TO_Y1 TO_X2 TO_Y2, tilt X Y Z, key NAME, wait SECONDS, answer BUTTON, pause, resume, screen, quit)");
-			}
-		}
+		while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+			Command(line);
 		Engine.Quit();
 		return 0;
+	}
+
+	/// <summary>Builds the scene and lets its first second run.</summary>
+	public static void Start(string scene, bool admin)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Scenes.Build(scene, admin);
+		_Run(1.0f);
+	}
+
+	/// <summary>Carries out one typed command.</summary>
+	public static void Command(string line)
+	{
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return;
+		try
+		{
+			_Command(words[0], words.Skip(1).ToArray(), line.Trim().Substring(words[0].Length).Trim());
+		}
+		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+		{
+			Console.WriteLine("? " + line.Trim() + " (tap X Y, drag X1 Y1 X2 Y2, pinch X1 Y1 X2 Y2 TO_X1 TO_Y1 TO_X2 TO_Y2, tilt X Y Z, key NAME, wait SECONDS, answer BUTTON, pause, resume, screen, quit)");
+		}
 	}
 
 	static void _Command(string command, string[] a, string rest)

@@ -334,7 +334,7 @@ public class PublicGalleryView
 						{
 							
 							Rect sampleRect = new Rect(Screen.width*0.5f - photoVectorResized.x*0.5f + Screen.width * m_focusedIndex - m_scrollFocusedValue.x,
-															Screen.height*0.5f - photoVectorResized.y*0.5f - Screen.width*0.075f,
+															screen.y + screen.height*0.5f - photoVectorResized.y*0.5f - Screen.width*0.075f,
 															photoVectorResized.x, photoVectorResized.y);
 							Rect removeButtonRect = new Rect(sampleRect.x + sampleRect.width - m_removeButton.width*0.75f*m_scale, 
 												sampleRect.y - m_removeButton.width*0.25f*m_scale, 
