@@ -183,4 +183,118 @@ public class BeardMenuTests
 			Assert.Contains("[ads] banner removed", output.ToString());
 		}
 	}
+
+	[Fact]
+	public void NewsShowsOnceOverTheMenuAndItsImageOpensItsAddress()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			run.SetPrefs(Returning, "{}");
+			File.WriteAllBytes(Path.Combine(run.ServerDir, "news.png"), Png(200, 100));
+			string news = "{\"id\": \"7\", \"message\": \"New beards are here!\", \"url\": \"https://news.example/more\", \"imageUrl\": \"news.example/news.png\"}";
+			File.WriteAllText(Path.Combine(run.ServerDir, "news.json"), news);
+
+			string first = run.Run("beard", "screen", "tap 384 1000", "screen");
+			string again = run.Run("beard", "screen");
+			File.WriteAllText(Path.Combine(run.ServerDir, "news.json"), news.Replace("\"7\"", "\"8\""));
+			string next = run.Run("beard", "tap 384 642", "screen");
+
+			var shown = SceneRun.Screens(first);
+			Assert.Contains("texture news.png 77 488 614 307", shown[0]);
+			Assert.Contains(shown[0], l => l.StartsWith("label \"New beards are here!\" "));
+			// a tap elsewhere only closes it
+			Assert.DoesNotContain(shown[1], l => l.StartsWith("texture news.png "));
+			Assert.DoesNotContain("[url]", first);
+			Assert.DoesNotContain(SceneRun.Screens(again).Last(), l => l.StartsWith("texture news.png "));
+			Assert.Contains("[url] https://news.example/more", next);
+			Assert.DoesNotContain(SceneRun.Screens(next).Last(), l => l.StartsWith("texture news.png "));
+		}
+	}
+
+	[Fact]
+	public void NewsWithAFieldMissingShowsNothing()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			run.SetPrefs(Returning, "{}");
+			File.WriteAllBytes(Path.Combine(run.ServerDir, "news.png"), Png(200, 100));
+			File.WriteAllText(Path.Combine(run.ServerDir, "news.json"), "{\"id\": \"7\", \"message\": \"New beards!\", \"imageUrl\": \"news.example/news.png\"}");
+			string output = run.Run("beard", "screen");
+
+			Assert.Contains("wrong message format returned: [no or corrupted 'url' field]", output);
+			Assert.DoesNotContain(SceneRun.Screens(output).Last(), l => l.StartsWith("label \"New beards!\""));
+		}
+	}
+
+	[Fact]
+	public void MoreAppsListsTheOtherAppsOpensTheirStoreAndHoldsTheSceneBelow()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			run.SetPrefs(Returning, "{}");
+			Directory.CreateDirectory(Path.Combine(run.ServerDir, "icons"));
+			File.WriteAllBytes(Path.Combine(run.ServerDir, "icons", "other.png"), Png(64, 64));
+			File.WriteAllBytes(Path.Combine(run.ServerDir, "icons", "third.png"), Png(64, 64));
+			string app = "{\"bundleid\": \"com.example.ID\", \"title\": \"TITLE\", \"iconurl\": \"apps.example/icons/ID.png\", \"appurl_android\": \"https://store.example/apps/details?id=com.example.ID\"}";
+			File.WriteAllText(Path.Combine(run.ServerDir, "apps.json"), "{\"apps\": [" + string.Join(",",
+				app.Replace("ID", "beardbooth").Replace("TITLE", "This app"), app.Replace("ID", "other").Replace("TITLE", "Other app"), app.Replace("ID", "third").Replace("TITLE", "Third app")) + "]}");
+
+			string output = run.Run("beard", "tap 717 1229", "wait 1", "screen", "tap 190 450", "wait 1", "tap 300 290", "tap 630 164", "wait 1", "screen");
+			var screens = SceneRun.Screens(output);
+
+			Assert.Contains(screens[0], l => l.StartsWith("label \"Other app\" "));
+			Assert.Contains(screens[0], l => l.StartsWith("label \"Third app\" "));
+			Assert.Contains(screens[0], l => l.StartsWith("texture other.png "));
+			Assert.DoesNotContain(screens[0], l => l.StartsWith("label \"This app\" "));
+			Assert.DoesNotContain("[analytics] screen SELECT_PATTERN", output);
+			Assert.Contains("[url] https://store.example/apps/details?id=com.example.other", output);
+			Assert.DoesNotContain(screens[1], l => l.StartsWith("label \"Other app\" "));
+			Assert.Contains(screens[1], l => l.StartsWith("texture MoreCoolApps.m_moreCoolAppsButton "));
+		}
+	}
+
+	[Fact]
+	public void AnalyticsReachTheWrapperAndSessionsFollowPauseAndQuit()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			string output = run.Run("beard", SceneRun.TakePhoto.Concat(new[] { "answer No", "answer OK", "tap 192 1100", "wait 1",
+				"tap 560 400", "answer OK", "wait 1", "tap 199 315", "wait 1", "tap 384 1200", "wait 3", "answer No", "answer OK", "pause", "resume" }).ToArray());
+
+			foreach (string screen in new[] { "SELECT_PATTERN", "MAKE_A_PHOTO", "ASK_IF_UPLOAD_PUBLIC", "REVIEW_PHOTO" })
+				Assert.Contains("[analytics] screen " + screen, output);
+			Assert.Contains("[analytics] event event/action \"photo taken\" 0", output);
+			Assert.Contains("[analytics] event event/action \"make public result\" 0", output);
+			Assert.Contains("[analytics] event event/action \"photo overwritten\" 0", output);
+			Assert.Equal(1, Count(output, "[analytics] stop session"));
+			Assert.Equal(2, Count(output, "[analytics] start session"));
+			Assert.Equal(2, Count(output, "[flurry] start session flurry-session-key"));
+			Assert.Equal(2, Count(output, "[flurry] end session"));
+			Assert.EndsWith("[flurry] end session", output.Trim());
+		}
+	}
+
+	[Fact]
+	public void LoadingWheelShowsWhileBusyAndIsGoneAfter()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			run.Upload("other", Png(20, 30));
+			var screens = SceneRun.Screens(run.Run("beard", SceneRun.TakePhoto.Take(7).Concat(new[] { "screen", "wait 3", "answer No", "answer OK", "screen",
+				"tap 576 1100", "screen", "wait 2", "answer OK", "screen",
+				"tap 60 180", "wait 1", "tap 560 670", "answer Yes", "screen", "wait 2", "screen",
+				"tap 190 450", "wait 1", "tap 199 1036", "answer Yes", "screen", "wait 1", "answer OK", "screen",
+				"tap 60 180", "wait 1", "tap 95 1145", "wait 1", "tap 550 1215", "screen", "wait 2", "answer OK", "screen" }).ToArray()));
+
+			// saving the photo, posting it, uploading from a slot, a purchase, posting from the gallery
+			bool[][] expected = { new[] { true, false }, new[] { false, false }, new[] { true, false }, new[] { false, false }, new[] { true, true },
+				new[] { false, false }, new[] { true, false }, new[] { false, false }, new[] { true, true }, new[] { false, false } };
+			Assert.Equal(expected.Length, screens.Count);
+			for (int i = 0; i < expected.Length; i++)
+			{
+				Assert.True(expected[i][0] == screens[i].Contains(Wheel), "wheel on screen " + i);
+				Assert.True(expected[i][1] == screens[i].Contains(Mask), "mask on screen " + i);
+			}
+		}
+	}
 }
