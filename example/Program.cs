@@ -149,7 +149,7 @@ public static class Program
 			}
 			if (previous != null)
 				_Print(previous);
-			previous = new GuiItem { IsLabel = drawn.IsLabel, WithTexCoords = drawn.WithTexCoords, Texture = drawn.Texture, Text = drawn.Text, Rect = drawn.Rect };
+			previous = new GuiItem { IsLabel = drawn.IsLabel, WithTexCoords = drawn.WithTexCoords, Texture = drawn.Texture, Text = drawn.Text, Rect = drawn.Rect, Angle = drawn.Angle };
 		}
 		if (previous != null)
 			_Print(previous);
@@ -161,7 +161,8 @@ public static class Program
 		if (item.Rect.x >= Screen.width || item.Rect.y >= Screen.height || item.Rect.x + item.Rect.width <= 0 || item.Rect.y + item.Rect.height <= 0)
 			return;
 		string what = item.IsLabel ? "label \"" + item.Text + "\"" : "texture " + (item.Text.Length > 0 ? item.Text : "unnamed");
-		Console.WriteLine(what + " " + _I(item.Rect.x) + " " + _I(item.Rect.y) + " " + _I(item.Rect.width) + " " + _I(item.Rect.height));
+		string rotated = Math.Abs(item.Angle) >= 0.5f ? " rotated " + _I(item.Angle) : string.Empty;
+		Console.WriteLine(what + " " + _I(item.Rect.x) + " " + _I(item.Rect.y) + " " + _I(item.Rect.width) + " " + _I(item.Rect.height) + rotated);
 	}
 
 	static string _I(float f) { return ((int)Math.Round(f)).ToString(); }

@@ -35,6 +35,7 @@ namespace UnityEngine
 		public Texture Texture;
 		public string Text;
 		public Rect Rect;
+		public float Angle;
 	}
 
 	public static class GUI
@@ -86,7 +87,7 @@ namespace UnityEngine
 			Vector3 center = matrix.MultiplyPoint(new Vector3(s_groupOffset.x + r.x + r.width * 0.5f, s_groupOffset.y + r.y + r.height * 0.5f, 0));
 			float w = r.width * (float)Math.Sqrt(matrix.m00 * matrix.m00 + matrix.m10 * matrix.m10);
 			float h = r.height * (float)Math.Sqrt(matrix.m01 * matrix.m01 + matrix.m11 * matrix.m11);
-			s_items.Add(new GuiItem { IsLabel = isLabel, Texture = texture, Text = text, Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h) });
+			s_items.Add(new GuiItem { IsLabel = isLabel, Texture = texture, Text = text, Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h), Angle = (float)(Math.Atan2(matrix.m10, matrix.m00) * 180.0 / Math.PI) });
 		}
 	}
 
