@@ -132,7 +132,7 @@ public static class Program
 			Material m = go.renderer.material;
 			Texture texture = m.mainTexture;
 			string cut = m.offsets.ContainsKey("_MainTex") ? " offset " + _V(m.offsets["_MainTex"]) + " scale " + _V(m.scales["_MainTex"]) : string.Empty;
-			Console.WriteLine("quad " + go.name + (go.renderer.enabled ? " shown" : " hidden") + " " + (texture != null ? texture.name : "none") + cut);
+			Console.WriteLine("quad " + go.name + (go.renderer.enabled ? " shown" : " hidden") + " " + (texture == null ? "none" : texture.name.Length > 0 ? texture.name : "unnamed") + cut);
 		}
 		GuiItem previous = null;
 		foreach (GuiItem drawn in Engine.Drawn)

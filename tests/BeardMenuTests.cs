@@ -292,7 +292,7 @@ public class BeardMenuTests
 			Assert.Equal(expected.Length, screens.Count);
 			for (int i = 0; i < expected.Length; i++)
 			{
-				Assert.True(expected[i][0] == screens[i].Contains(Wheel), "wheel on screen " + i);
+				Assert.True(expected[i][0] == screens[i].Any(l => l.StartsWith(Wheel)), "wheel on screen " + i);
 				Assert.True(expected[i][1] == screens[i].Contains(Mask), "mask on screen " + i);
 			}
 		}
