@@ -68,6 +68,7 @@ public static class Scenes
 		controller.m_slotsView.m_inAppPurchaseView.m_key = "billing-public-key";
 		controller.m_publicGalleryView.m_photoShareText = "A photo from the public beard gallery";
 		controller.m_publicGalleryView.m_adminEnabled = admin;
+		controller.m_slotsView.m_initialSlotCount = 1;
 
 		// beards 0-3 are open; the others unlock 1, 2, 3, 7 and 14 days after the first launch
 		int[] unlockDays = { 0, 0, 0, 0, 1, 2, 3, 7, 14 };

@@ -51,7 +51,10 @@ public class BeardMenuTests
 			var focused = app.Screen();
 			app.Send("drag 600 600 100 600", "wait 1");
 			var swiped = app.Screen();
-			app.Send("tap 640 1200", "wait 1", "tap 550 1215", "wait 2", "answer OK");
+			app.Send("tap 640 1200", "wait 1");
+			var liked = app.Screen();
+			string listAfterLike = run.Get("/apppweek/getimglist.php");
+			app.Send("tap 550 1215", "wait 2", "answer OK");
 			app.Send("tap 95 1145", "wait 1", "drag 600 600 100 600", "wait 1", "tap 678 159", "wait 1", "tap 20 700", "wait 1");
 			var closed = app.Screen();
 			run.Upload("other3", Png(20, 30));
@@ -63,8 +66,12 @@ public class BeardMenuTests
 
 			Assert.Contains("texture 2.jpg 70 139 628 1006", focused);
 			Assert.Contains("texture 1.jpg 70 139 628 1006", swiped);
-			// like: one more on the backend and in the given likes; share: the post is kept; remove: out of the list
+			// like: one more on the photo and on the backend, and in the given likes
+			Assert.Contains(liked, l => l.StartsWith("texture PublicGalleryView.m_likeSelectedButton "));
+			Assert.Contains("label \"1\" 70 139 615 1006", liked);
+			Assert.Matches("(^| )1 TestName \\S+ 1 ", listAfterLike);
 			Assert.Contains("\"likes_given\":1", run.Prefs());
+			// share: the post is kept; remove: out of the list
 			Assert.Equal("A photo from the public beard gallery", File.ReadAllText(Path.Combine(run.DataDir, "facebook", "post_0.txt")));
 			Assert.Contains("[alert] \"\" \"Photo successfully shared on your Facebook wall!\"", output);
 			Assert.DoesNotMatch("(^| )1 TestName ", run.Get("/apppweek/getimglist.php"));
@@ -73,21 +80,6 @@ public class BeardMenuTests
 			Assert.DoesNotContain(closed, l => l.StartsWith("texture 1.jpg "));
 			Assert.Contains(refreshed, l => l.StartsWith("texture 3.jpg "));
 			Assert.DoesNotContain(back, l => l.StartsWith("texture PublicGalleryView.m_closeButton "));
-		}
-	}
-
-	[Fact]
-	public void GalleryLikeIsCountedByTheBackend()
-	{
-		using (SceneRun run = new SceneRun())
-		{
-			run.SetPrefs(Returning, "{}");
-			run.Upload("other", Png(20, 30));
-			var screen = SceneRun.Screens(run.Run("beard", "tap 95 1145", "wait 1", "tap 640 1200", "wait 1", "screen")).Last();
-
-			Assert.StartsWith("1 TestName ", run.Get("/apppweek/getimglist.php"));
-			Assert.Contains(" 1 ", run.Get("/apppweek/getimglist.php"));
-			Assert.Contains(screen, l => l.StartsWith("texture PublicGalleryView.m_likeSelectedButton "));
 		}
 	}
 

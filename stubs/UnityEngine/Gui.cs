@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum EventType { Layout, Repaint }
+	public enum EventType { Repaint }
 
 	public class Event
 	{
@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static Event current { get; } = new Event();
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight, LowerRight }
 
 	public class GUIStyle
 	{

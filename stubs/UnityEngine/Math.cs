@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
 	}
 
 	public struct Vector3
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
 	}
 
 	public struct Vector4
@@ -40,10 +38,10 @@ namespace UnityEngine
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 
+	/// <summary>Rotations are carried, not computed: only the identity is made.</summary>
 	public struct Quaternion
 	{
-		public float x, y, z, w;
-		public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
+		public static Quaternion identity { get { return new Quaternion(); } }
 	}
 
 	public struct Color
@@ -80,7 +78,7 @@ namespace UnityEngine
 				m10 = a.m10 * b.m00 + a.m11 * b.m10, m11 = a.m10 * b.m01 + a.m11 * b.m11, m13 = a.m10 * b.m03 + a.m11 * b.m13 + a.m13,
 			};
 		}
-		public Vector3 MultiplyPoint(Vector3 p) { return new Vector3(m00 * p.x + m01 * p.y + m03, m10 * p.x + m11 * p.y + m13, p.z); }
+		internal Vector3 MultiplyPoint(Vector3 p) { return new Vector3(m00 * p.x + m01 * p.y + m03, m10 * p.x + m11 * p.y + m13, p.z); }
 		internal static Matrix4x4 Translate(float x, float y) { return new Matrix4x4 { m00 = 1, m11 = 1, m03 = x, m13 = y }; }
 		internal static Matrix4x4 RotateZ(float degrees)
 		{
@@ -103,7 +101,7 @@ namespace UnityEngine
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static float Min(float a, float b) { return Math.Min(a, b); }
-		public static float Clamp01(float f) { return f < 0 ? 0 : (f > 1 ? 1 : f); }
+		internal static float Clamp01(float f) { return f < 0 ? 0 : (f > 1 ? 1 : f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 	}
 

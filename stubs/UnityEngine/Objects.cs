@@ -24,7 +24,6 @@ namespace UnityEngine
 			GameObject clone = new GameObject(source.name + "(Clone)");
 			clone.transform.position = position;
 			clone.transform.rotation = rotation;
-			clone.transform.localScale = source.transform.localScale;
 			if (source.renderer != null)
 			{
 				clone.AddComponent<Renderer>().material = new Material(source.renderer.material);
@@ -92,9 +91,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 	}
 
-	public class Behaviour : Component { }
-
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
 		internal bool m_started;
 
@@ -152,7 +149,7 @@ namespace UnityEngine
 		public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
 	}
 
-	public class Camera : Behaviour
+	public class Camera : Component
 	{
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main
@@ -166,7 +163,7 @@ namespace UnityEngine
 		public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z); }
 	}
 
-	public class AudioSource : Behaviour
+	public class AudioSource : Component
 	{
 		public void Play() { Console.WriteLine("[audio] play on " + gameObject.name); }
 	}

@@ -40,7 +40,7 @@ namespace UnityEngine
 		public static int height { get; internal set; } = 1280;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{
@@ -48,7 +48,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, Backspace, Menu }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
@@ -63,7 +63,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return key != KeyCode.None && s_key == key; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
+	public enum RuntimePlatform { OSXEditor, IPhonePlayer, Android }
 
 	public static class Application
 	{

@@ -8,7 +8,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24, RGBA32 }
 
 	public class Texture : Object
 	{
@@ -121,17 +121,16 @@ namespace UnityEngine
 	public struct WebCamDevice
 	{
 		public string name { get; internal set; }
-		public bool isFrontFacing { get; internal set; }
 	}
 
 	public class WebCamTexture : Texture
 	{
 		readonly int m_requestedWidth, m_requestedHeight;
-		public bool isPlaying { get; private set; }
+		bool m_playing;
 
 		public static WebCamDevice[] devices
 		{
-			get { return new[] { new WebCamDevice { name = "Back Camera" }, new WebCamDevice { name = "Front Camera", isFrontFacing = true } }; }
+			get { return new[] { new WebCamDevice { name = "Back Camera" }, new WebCamDevice { name = "Front Camera" } }; }
 		}
 
 		public WebCamTexture(string deviceName) : this(deviceName, 640, 480, 30) { }
@@ -143,9 +142,9 @@ namespace UnityEngine
 			m_requestedHeight = requestedHeight;
 		}
 
-		public override int width { get { return isPlaying ? m_requestedWidth : 16; } }
-		public override int height { get { return isPlaying ? m_requestedHeight : 16; } }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public override int width { get { return m_playing ? m_requestedWidth : 16; } }
+		public override int height { get { return m_playing ? m_requestedHeight : 16; } }
+		public void Play() { m_playing = true; }
+		public void Stop() { m_playing = false; }
 	}
 }
