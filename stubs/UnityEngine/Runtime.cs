@@ -69,14 +69,21 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
+		static string s_dataDirSetting, s_dataPath;
+
+		/// <summary>APP_DATA_DIR (default ./data), made when first asked for.</summary>
 		public static string persistentDataPath
 		{
 			get
 			{
-				string path = Environment.GetEnvironmentVariable("APP_DATA_DIR");
-				path = Path.GetFullPath(string.IsNullOrEmpty(path) ? "data" : path);
-				Directory.CreateDirectory(path);
-				return path;
+				string setting = Environment.GetEnvironmentVariable("APP_DATA_DIR");
+				if (s_dataPath == null || setting != s_dataDirSetting)
+				{
+					s_dataDirSetting = setting;
+					s_dataPath = Path.GetFullPath(string.IsNullOrEmpty(setting) ? "data" : setting);
+					Directory.CreateDirectory(s_dataPath);
+				}
+				return s_dataPath;
 			}
 		}
 
