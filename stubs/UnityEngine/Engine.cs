@@ -130,7 +130,7 @@ namespace UnityEngine
 
 		static List<MonoBehaviour> _Active()
 		{
-			return _Behaviours().Where(b => b.gameObject.m_active && s_objects.Contains(b.gameObject)).ToList();
+			return _Behaviours().Where(b => b.gameObject.m_active).ToList();
 		}
 
 		static void _Call(MonoBehaviour behaviour, string method, params object[] args)

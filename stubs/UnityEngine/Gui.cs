@@ -49,14 +49,9 @@ namespace UnityEngine
 		public static int depth;
 		public static GUISkin skin = new GUISkin();
 
-		public static void DrawTexture(Rect position, Texture image) { _Record(position, image, image != null ? image.name : "null", false); }
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
-		{
-			DrawTexture(position, image);
-			if (s_items.Count > 0 && color.a > 0f)
-				s_items[s_items.Count - 1].WithTexCoords = true;
-		}
-		public static void Label(Rect position, string text) { _Record(position, null, text, true); }
+		public static void DrawTexture(Rect position, Texture image) { _Record(position, new GuiItem { Texture = image, Text = image != null ? image.name : "null" }); }
+		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { _Record(position, new GuiItem { Texture = image, Text = image != null ? image.name : "null", WithTexCoords = true }); }
+		public static void Label(Rect position, string text) { _Record(position, new GuiItem { IsLabel = true, Text = text }); }
 
 		public static void BeginGroup(Rect position)
 		{
@@ -80,14 +75,16 @@ namespace UnityEngine
 			depth = 0;
 		}
 
-		static void _Record(Rect r, Texture texture, string text, bool isLabel)
+		static void _Record(Rect r, GuiItem item)
 		{
 			if (color.a <= 0f)
 				return;
 			Vector3 center = matrix.MultiplyPoint(new Vector3(s_groupOffset.x + r.x + r.width * 0.5f, s_groupOffset.y + r.y + r.height * 0.5f, 0));
 			float w = r.width * (float)Math.Sqrt(matrix.m00 * matrix.m00 + matrix.m10 * matrix.m10);
 			float h = r.height * (float)Math.Sqrt(matrix.m01 * matrix.m01 + matrix.m11 * matrix.m11);
-			s_items.Add(new GuiItem { IsLabel = isLabel, Texture = texture, Text = text, Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h), Angle = (float)(Math.Atan2(matrix.m10, matrix.m00) * 180.0 / Math.PI) });
+			item.Rect = new Rect(center.x - w * 0.5f, center.y - h * 0.5f, w, h);
+			item.Angle = (float)(Math.Atan2(matrix.m10, matrix.m00) * 180.0 / Math.PI);
+			s_items.Add(item);
 		}
 	}
 
