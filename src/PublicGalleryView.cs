@@ -347,7 +347,14 @@ public class PublicGalleryView
 								{
 									m_focusedIndex--;
 								}
-								node = (DownloadedImageNode)m_downloadedImageList[m_focusedIndex];
+								if(m_focusedIndex < 0)
+								{
+									_EnterState(State.IDLE);
+								}
+								else
+								{
+									node = (DownloadedImageNode)m_downloadedImageList[m_focusedIndex];
+								}
 								
 							}
 						}

@@ -62,6 +62,9 @@ public class BeardMenuTests
 			var refreshed = app.Screen();
 			app.Send("tap 95 1145", "wait 1", "key Escape", "wait 1");
 			var back = app.Screen();
+			// remove both photos left: the focused view closes on the menu with an empty gallery
+			app.Send("tap 95 1145", "wait 1", "tap 678 159", "wait 1", "tap 678 159", "wait 1");
+			var emptied = app.Screen();
 			string output = app.Quit();
 
 			Assert.Contains("texture 2.jpg 70 139 628 1006", focused);
@@ -80,6 +83,10 @@ public class BeardMenuTests
 			Assert.DoesNotContain(closed, l => l.StartsWith("texture 1.jpg "));
 			Assert.Contains(refreshed, l => l.StartsWith("texture 3.jpg "));
 			Assert.DoesNotContain(back, l => l.StartsWith("texture PublicGalleryView.m_closeButton "));
+			Assert.Equal("", run.Get("/apppweek/getimglist.php").Trim());
+			Assert.DoesNotContain(emptied, l => l.StartsWith("texture PublicGalleryView.m_closeButton ") || l.Contains(".jpg "));
+			Assert.Contains(emptied, l => l.StartsWith("texture SlotsView.m_slotsBg "));
+			Assert.DoesNotContain("Exception", output);
 		}
 	}
 
