@@ -60,7 +60,7 @@ public class NeuralNetwork
 					// read nodes
 					for(int j = 0; j < currentNodeCount * (previousNodeCount + 1); j++)
 					{
-						newLayer.values[j] = double.Parse(lines[j + i + 1]);
+						newLayer.values[j] = double.Parse(lines[j + i + 1], System.Globalization.CultureInfo.InvariantCulture);
 					}
 					// add new layer
 					m_layers.Add(newLayer);

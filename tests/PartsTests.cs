@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +23,20 @@ public class PartsTests
 		Assert.Equal(0.5, network.Compute(pixels), 5);
 		Assert.Equal(1.0 / (1.0 + Math.Exp(4.0)), network.Compute(new double[16]), 5);
 		Assert.Equal(0.0, network.Compute(new double[15]));
+
+		// a device whose locale writes a decimal comma reads the same weights
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		NeuralNetwork commaLocale = new NeuralNetwork();
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			commaLocale.Load("jesuslookalike_neuralnetwork");
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(0.5, commaLocale.Compute(pixels), 5);
 	}
 
 	[Fact]
