@@ -38,7 +38,7 @@ public class DownloadedImageNode
 	
 		yield return imageDownloadWWW;
 		
-		image = imageDownloadWWW.textureNonReadable;
+		image = imageDownloadWWW.texture;
 		
 		g_imageIsDownloading = false;
 	}

@@ -612,7 +612,7 @@ public class SlotsView
             Debug.Log("_LoadImageFromStorage error: " + www.error + " (" + url + ")");
         }
 
-        slotData.image = www.textureNonReadable;
+        slotData.image = www.texture;
     }
 
     private void _AddNewSlots(int count)

@@ -140,6 +140,11 @@ public class BeardPhotoTests
 			Assert.Equal(string.Empty, run.Get("/apppweek/getimglist.php"));
 			Assert.Contains("\"slot_status_0\":1", run.Prefs());
 			Assert.Contains("[analytics] screen REVIEW_PHOTO", output);
+
+			// after a restart the slot's photo comes from storage, and its make-public button still uploads it
+			run.Run("beard", "tap 560 670", "answer Yes", "wait 2");
+			Assert.StartsWith("1 TestName ", run.Get("/apppweek/getimglist.php"));
+			Assert.Contains("\"slot_status_0\":2", run.Prefs());
 		}
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the engine's textures: Texture2D holds real pixels (rows bottom-up, as the engine keeps them),
-// decodes PNG/JPEG with StbImageSharp and encodes PNG with StbImageWriteSharp. WebCamTexture has two devices and
-// no frames: a playing one reports the size asked for.
+// decodes PNG/JPEG with StbImageSharp and encodes PNG with StbImageWriteSharp. As on the device, one loaded
+// non-readable (WWW.textureNonReadable) can be drawn but refuses its pixels. WebCamTexture has two devices and no
+// frames: a playing one reports the size asked for.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -19,6 +20,7 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color[] m_pixels;
+		internal bool m_readable = true;
 		public TextureFormat format { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -37,9 +39,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
+		public Color[] GetPixels() { return (Color[])_Readable().Clone(); }
 		public Color[] GetPixels(int miplevel) { return GetPixels(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, m_pixels.Length); }
+		public void SetPixels(Color[] colors) { Array.Copy(colors, _Readable(), m_pixels.Length); }
 		public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
 		public void Apply() { }
 
@@ -57,7 +59,14 @@ namespace UnityEngine
 		{
 			x = Math.Clamp(x, 0, width - 1);
 			y = Math.Clamp(y, 0, height - 1);
-			return m_pixels[y * width + x];
+			return _Readable()[y * width + x];
+		}
+
+		Color[] _Readable()
+		{
+			if (!m_readable)
+				throw new InvalidOperationException("Texture '" + name + "' is not readable");
+			return m_pixels;
 		}
 
 		/// <summary>There is no renderer: the frame read is blank (opaque black).</summary>
@@ -99,7 +108,7 @@ namespace UnityEngine
 		/// <summary>The pixels as bytes, rows top-down, with 3 (RGB) or 4 (RGBA) components each: what image files hold.</summary>
 		public static byte[] TopDownBytes(Texture2D texture, int components)
 		{
-			Color[] pixels = texture.m_pixels;
+			Color[] pixels = texture._Readable();
 			byte[] bytes = new byte[texture.width * texture.height * components];
 			for (int y = 0; y < texture.height; y++)
 				for (int x = 0; x < texture.width; x++)

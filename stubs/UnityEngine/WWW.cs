@@ -84,6 +84,14 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D textureNonReadable { get { return texture; } }
+		public Texture2D textureNonReadable
+		{
+			get
+			{
+				Texture2D texture = this.texture;
+				texture.m_readable = false;
+				return texture;
+			}
+		}
 	}
 }
