@@ -688,8 +688,8 @@ public class MainController2 : MonoBehaviour {
 						if (Mathf.Abs(currentTouchDistance - m_initialAverageTouchDistance) > 16.0f)
 						{
 							m_pinchDirection = (int)Mathf.Sign(currentTouchDistance - m_initialAverageTouchDistance);
-							m_pinchInProgress = false;
 						}
+						m_pinchInProgress = false;
 					}
 				}
 			}

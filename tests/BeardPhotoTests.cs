@@ -102,7 +102,8 @@ public class BeardPhotoTests
 			string output = run.Run("beard", new[] { "tap 384 600", "tap 384 600", "tap 190 450", "wait 1", "tap 199 315", "wait 1" }
 				.Concat(swipeLeft).Concat(new[] { "screen" })
 				.Concat(swipeLeft).Concat(swipeLeft).Concat(swipeLeft).Concat(new[] { "screen" })
-				.Concat(new[] { "tap 698 190", "pinch 284 640 484 640 234 640 534 640", "wait 1", "screen", "tap 60 180", "wait 1", "screen" }).ToArray());
+				.Concat(new[] { "tap 698 190", "pinch 284 640 484 640 234 640 534 640", "wait 1", "screen" })
+				.Concat(new[] { "pinch 284 640 484 640 334 640 534 640", "pinch 284 640 484 640 334 640 534 640", "wait 1", "screen", "tap 60 180", "wait 1", "screen" }).ToArray());
 			var screens = SceneRun.Screens(output);
 
 			Assert.Contains("texture beard_1 184 490 400 300", screens[0]);
@@ -111,7 +112,9 @@ public class BeardPhotoTests
 			Assert.Contains(">>> initializing webcam: [index:0] [name:Back Camera]", output);
 			// two fingers moving apart scale the beard by 150 / 100
 			Assert.Contains("texture beard_3 134 452 500 375", screens[2]);
-			Assert.Contains(screens[3], l => l.StartsWith("texture SlotsView.m_takePhotoTitle "));
+			// each two-finger move starts from where the last one left the beard: 50 px right, twice
+			Assert.Contains("texture beard_3 234 452 500 375", screens[3]);
+			Assert.Contains(screens[4], l => l.StartsWith("texture SlotsView.m_takePhotoTitle "));
 		}
 	}
 
