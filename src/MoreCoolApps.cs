@@ -235,7 +235,7 @@ public class MoreCoolApps : MonoBehaviour
 		// Check for clicks on the app links.
 		float currentOffset = 10.0f;
 		foreach (AppInfo appInfo in m_appInfoList) {
-			Rect r = new Rect(m_savedListViewRect.x, m_savedListViewRect.y + currentOffset, m_savedListViewRect.width, 100);
+			Rect r = new Rect(m_savedListViewRect.x, m_savedListViewRect.y + currentOffset, m_savedListViewRect.width, m_listElementHeight);
 			if (r.Contains(pos)) {
 				Application.OpenURL(appInfo.appUrl_android);
                             return;

@@ -238,7 +238,7 @@ public class BeardMenuTests
 			File.WriteAllText(Path.Combine(run.ServerDir, "apps.json"), "{\"apps\": [" + string.Join(",",
 				app.Replace("ID", "beardbooth").Replace("TITLE", "This app"), app.Replace("ID", "other").Replace("TITLE", "Other app"), app.Replace("ID", "third").Replace("TITLE", "Third app")) + "]}");
 
-			string output = run.Run("beard", "tap 717 1229", "wait 1", "screen", "tap 190 450", "wait 1", "tap 300 290", "tap 630 164", "wait 1", "screen");
+			string output = run.Run("beard", "tap 717 1229", "wait 1", "screen", "tap 190 450", "wait 1", "tap 300 290", "tap 300 340", "tap 630 164", "wait 1", "screen");
 			var screens = SceneRun.Screens(output);
 
 			Assert.Contains(screens[0], l => l.StartsWith("label \"Other app\" "));
@@ -247,6 +247,8 @@ public class BeardMenuTests
 			Assert.DoesNotContain(screens[0], l => l.StartsWith("label \"This app\" "));
 			Assert.DoesNotContain("[analytics] screen SELECT_PATTERN", output);
 			Assert.Contains("[url] https://store.example/apps/details?id=com.example.other", output);
+			// the upper part of the second entry opens that entry
+			Assert.Contains("[url] https://store.example/apps/details?id=com.example.third", output);
 			Assert.DoesNotContain(screens[1], l => l.StartsWith("label \"Other app\" "));
 			Assert.Contains(screens[1], l => l.StartsWith("texture MoreCoolApps.m_moreCoolAppsButton "));
 		}
