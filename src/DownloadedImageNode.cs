@@ -26,9 +26,8 @@ public class DownloadedImageNode
 		g_imageIsDownloading = true;
 		imageDownloading = true;
 		
-		// Adds the scheme when a URL lacks it; a URL with another scheme such as https also gets
-		// the prefix.
-		if (!imageurl.Contains("http://"))
+		// Adds the scheme when a URL lacks it; one that starts with http or https is kept.
+		if (!imageurl.StartsWith("http"))
 		{
 			imageurl = "http://" + imageurl;
 		}

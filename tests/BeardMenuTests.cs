@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -87,6 +88,22 @@ public class BeardMenuTests
 			Assert.DoesNotContain(emptied, l => l.StartsWith("texture PublicGalleryView.m_closeButton ") || l.Contains(".jpg "));
 			Assert.Contains(emptied, l => l.StartsWith("texture SlotsView.m_slotsBg "));
 			Assert.DoesNotContain("Exception", output);
+		}
+	}
+
+	[Fact]
+	public void GalleryPhotoWithASecureAddressDownloads()
+	{
+		using (SceneRun run = new SceneRun())
+		{
+			Environment.SetEnvironmentVariable("APP_SERVER_URL", run.ServerUrl);
+			run.Upload("other", Png(20, 30));
+			DownloadedImageNode node = new DownloadedImageNode { imageurl = "https://gallery.example/images/1.jpg" };
+
+			IEnumerator download = node.DownloadImage();
+			while (download.MoveNext()) { }
+
+			Assert.Equal(new[] { 20, 30 }, new[] { node.image.width, node.image.height });
 		}
 	}
 
