@@ -68,7 +68,7 @@ public class MainController2 : MonoBehaviour {
 	private float m_scale = 1.0f;
 
 	// gui properties
-	private float m_maxDragForClick = Screen.height * 0.02f;
+	private float m_maxDragForClick;
 
 	private Rect m_itemListView = new Rect(Screen.width * 0.05f, Screen.width * 0.05f, Screen.width - Screen.width * 0.1f, (Screen.width - Screen.width * 0.1f) * 0.666f);
 
@@ -121,6 +121,7 @@ public class MainController2 : MonoBehaviour {
 
 		// calculate the screen scale
 		m_scale = Screen.width / 768.0f;
+		m_maxDragForClick = Screen.height * 0.02f;
 
 		// initialize the user settings system
 		UserSettings.Initialize(this);

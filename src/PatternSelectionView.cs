@@ -23,7 +23,7 @@ public class PatternSelectionView
 	MonoBehaviour m_monoBehaviourInstance;
 	float m_stateStartTime = 0.0f;
 	float m_animationTime = 0.0f;
-	float m_maxDragForClick = Screen.height * 0.02f;
+	float m_maxDragForClick;
 	
 	Rect m_currentViewRect;
 	Rect m_initialAnimationRect;
@@ -73,6 +73,7 @@ public class PatternSelectionView
 	public void Initialize(MonoBehaviour monoBehaviourInstance)
 	{
 		m_scale = ScreenHelper.screen.width / 768.0f;
+		m_maxDragForClick = Screen.height * 0.02f;
 		
 		m_monoBehaviourInstance = monoBehaviourInstance;
 		

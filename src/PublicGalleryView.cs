@@ -57,7 +57,7 @@ public class PublicGalleryView
 	private bool m_scrollDragAppeared;
 	private float m_scrollDistanceScrolled;
 
-	private float m_maxDragForClick = Screen.height * 0.02f;
+	private float m_maxDragForClick;
 
 	private float m_minimalScrollLimit = 0;
 	
@@ -77,6 +77,7 @@ public class PublicGalleryView
 	public void Initialize(MonoBehaviour monoBehaviourInstance)
 	{
 		m_scale = Screen.width / 768.0f;
+		m_maxDragForClick = Screen.height * 0.02f;
 		FacebookManager.sessionOpenedEvent += _loggedInToFacebookEvent;
 		FacebookManager.reauthorizationSucceededEvent += _reauthorizationToFacebookSucceededEvent;
 		FacebookManager.loginFailedEvent += _loginToFacebookFailedEvent;

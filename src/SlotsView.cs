@@ -74,7 +74,7 @@ public class SlotsView
     private bool                            m_scrollInProgress = false;
     private float                           m_scrollStartTime = 0.0f;
     private int m_scrollPage = 0;
-    private float m_maxDragForClick = Screen.height * 0.02f;
+    private float m_maxDragForClick;
     private bool m_scrollDragAppeared = false;
     private float m_scrollDistanceScrolled = 0.0f;
 
@@ -100,6 +100,7 @@ public class SlotsView
         m_yourStatsView.Initialize(monoBehaviourInstance);
 
         m_scale = (float)Screen.width / 768.0f;
+        m_maxDragForClick = Screen.height * 0.02f;
         m_monoBehaviourInstance = monoBehaviourInstance;
 
         EtceteraAndroidManager.alertButtonClickedEvent += new System.Action<string>(_AlertButtonClicked);
