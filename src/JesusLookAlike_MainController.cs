@@ -286,8 +286,10 @@ public class JesusLookAlike_MainController : MonoBehaviour
 		{
 			if (m_webcamTexture!=null)
 			{
-				// The running texture is stopped before a new one is created for the next device.
+				// The running texture is stopped and released before a new one is created for the next
+				// device.
 				m_webcamTexture.Stop();
+				Destroy(m_webcamTexture);
 			}
 			
 			if (WebCamTexture.devices.Length<=m_webcamIndex)
@@ -335,6 +337,7 @@ public class JesusLookAlike_MainController : MonoBehaviour
 		// the camera view without guideline or buttons.
 		yield return new WaitForEndOfFrame();
 		
+		Destroy(m_texCapturedFrame);
 		m_texCapturedFrame = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		m_texCapturedFrame.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         m_texCapturedFrame.Apply();

@@ -58,9 +58,10 @@ public class WebCamController
 			// set selected webcam
 			m_currentlySelectedWebcam = webcamIndex;
 
-			// stop previous webcam
+			// stop and release previous webcam
 			if(m_webcamTexture != null)
 				m_webcamTexture.Stop();
+			GameObject.Destroy(m_webcamTexture);
 			
 			// initialize webcam;			
 			string webcamName = WebCamTexture.devices[webcamIndex].name;	

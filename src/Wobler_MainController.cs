@@ -437,6 +437,7 @@ public class Wobler_MainController : MonoBehaviour {
         if (WebCamTexture.devices.Length > 0)
         {
             if (m_webcamTexture != null) m_webcamTexture.Stop();
+            Destroy(m_webcamTexture);
 
             if (WebCamTexture.devices.Length <= m_webcamIndex)
             {
