@@ -49,6 +49,7 @@ public class GoogleAds {
 	
 	public static void _HandleAdClosed(object sender, EventArgs args) {
 		interstitialAdBeingShown = false;
+		interstitialAd.Destroy();
 		_ReloadInterstitialAd();
 	}
 	

@@ -211,8 +211,9 @@ public class JesusLookAlike_MainController : MonoBehaviour
 		Vector2 mousePosition = new Vector2(Input.mousePosition.x, Screen.height-Input.mousePosition.y);
 		if (Input.GetMouseButtonDown(0))
 		{
-			float finalScale = (m_scaleHeight>m_scale ? m_scaleHeight : m_scale);
-			if (new Rect(Screen.width*0.5f-m_takeAnotherOneButton.width*0.5f*finalScale, Screen.height-m_takeAnotherOneButton.height*finalScale*1.2f, m_takeAnotherOneButton.width*finalScale, m_takeAnotherOneButton.height*finalScale).Contains(mousePosition))
+			// Same rect that _OnGUI_Result draws the take-another button in.
+			float finalScale = m_scale;
+			if (new Rect(Screen.width*0.5f-m_takeAnotherOneButton.width*0.5f*finalScale, Screen.height-m_takeAnotherOneButton.height*finalScale*1.25f, m_takeAnotherOneButton.width*finalScale, m_takeAnotherOneButton.height*finalScale).Contains(mousePosition))
 			{
 				_EnterState(State.TAKE_PHOTO);
 				return;

@@ -522,7 +522,7 @@ public class MainController2 : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			// Check if Back was pressed this frame
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				_EnterState(State.MENU);
 				return;
@@ -615,7 +615,7 @@ public class MainController2 : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			// Check the back button
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				_EnterState(State.PHOTO);
 				return;

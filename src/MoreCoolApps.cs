@@ -344,7 +344,7 @@ public class MoreCoolApps : MonoBehaviour
 		if (request.error != null) {
 			Debug.LogError("MoreCoolApps::_DownloadAppList -> failed to retrieve message: " + request.error);
 		} else {
-			if (request.text != null) {
+			if (!string.IsNullOrEmpty(request.text)) {
 				IDictionary root = (IDictionary) Json.Deserialize(request.text);
 
 				IList appList = (IList)root["apps"];

@@ -576,7 +576,7 @@ public class PatternSelectionView
 						if (Mathf.Abs((touchPos - m_initialScrollTouchPosition).x) <= m_maxDragForClick &&
 							!m_scrollDragAppeared)
 						{
-							if (_SelectPattern(m_currentViewRect, Screen.width * 0.05f, touchPos))
+							if (_SelectPattern(new Rect(m_currentViewRect.x, m_currentViewRect.y, m_currentViewRect.width, m_currentViewRect.height - m_dotOn.height * m_scale * 2.0f), Screen.width * 0.05f, touchPos))
 							{
 								_EnterState(State.PATTERN_SELECTED);
 							}

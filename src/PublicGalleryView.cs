@@ -344,6 +344,7 @@ public class PublicGalleryView
 							{
 								m_monoBehaviourInstance.StartCoroutine(_RemoveImage(node.id));
 								m_downloadedImageList.Remove(node);
+								UnityEngine.Object.Destroy(node.image);
 								if(m_focusedIndex >= m_downloadedImageList.Count)
 								{
 									m_focusedIndex--;
@@ -659,6 +660,8 @@ public class PublicGalleryView
 	    }
 		else
 		{
+			foreach(DownloadedImageNode imageNode in m_downloadedImageList)
+				UnityEngine.Object.Destroy(imageNode.image);
 			m_downloadedImageList.Clear();
 			
 			string[] splitData = www.text.Split(new char[] {' '});
@@ -706,6 +709,9 @@ public class PublicGalleryView
 		
 		if(www.error!=null)
 	    {
+			#if UNITY_ANDROID
+				EtceteraAndroid.showAlert("Error", "Problem occured while removing the photo. Error description: " + www.error, "OK");
+			#endif
 	    }
 		
 		yield return null; 

@@ -209,6 +209,7 @@ public class SlotsView
 
         selectedSlotData.status = 1;
         selectedSlotData.path = imagePath;
+        GameObject.Destroy(selectedSlotData.image);
         selectedSlotData.image = newSelectedImage;
 
         _SaveUserData();
@@ -441,7 +442,7 @@ public class SlotsView
                 {
                     for (int slotIndex = 0; slotIndex < m_availableSlots; slotIndex++)
                     {
-                        Rect slotRect = new Rect(m_slotViewRect.x + m_slotViewRect.height * 0.05f + slotIndex * (m_slotViewRect.height * 0.56f) - m_scrollValue.x, m_slotViewRect.y + m_slotViewRect.height * 0.05f, m_slotViewRect.height * 0.9f * 2.0f / 3.0f * 0.85f, m_slotViewRect.height * 0.9f);
+                        Rect slotRect = new Rect(m_slotViewRect.x + m_slotViewRect.height * 0.05f + slotIndex * (m_slotViewRect.height * 0.56f) - m_scrollValue.x, m_slotViewRect.y + m_slotViewRect.height * 0.075f, m_slotViewRect.height * 0.9f * 2.0f / 3.0f * 0.85f, m_slotViewRect.height * 0.9f);
 
                         if (slotRect.Contains(touchPosition))
                         {
@@ -661,6 +662,8 @@ public class SlotsView
                 }
             }
         }
+
+        _SaveUserData();
 
     }
 

@@ -128,12 +128,12 @@ public class WebCamController
 			aspectInitialized = true;
 			aspect = (float)m_webcamTexture.height/(float)m_webcamTexture.width;
 	
-			// Aspect is clamped to the screen's; note verticalQuadSize is computed after the
-			// clamp, so it is always 1.
+			// Aspect is clamped to the screen's; verticalQuadSize widens the quad by as much, so
+			// the picture keeps its proportions.
 			if(aspect<m_camera.aspect)
 			{
-				aspect				= m_camera.aspect;
 				verticalQuadSize	= m_camera.aspect/aspect;
+				aspect				= m_camera.aspect;
 			}
 					
 			UpdateQuadTransform();

@@ -34,9 +34,9 @@ public class _CheckForNewStuff : MonoBehaviour {
 
             if (request.text != null)
             {
-                IDictionary root = (IDictionary)Json.Deserialize(request.text);
+                IDictionary root = Json.Deserialize(request.text) as IDictionary;
 
-                object objectId = root["id"];
+                object objectId = root == null ? null : root["id"];
                 if (objectId != null && objectId.ToString().Length > 0)
                 {
                     if (m_lastShownMessageId == objectId.ToString())

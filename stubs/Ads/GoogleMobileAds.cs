@@ -45,6 +45,7 @@ namespace GoogleMobileAds.Api
 		public void LoadAd(AdRequest request) { m_client.LoadAd(request); }
 		public bool IsLoaded() { return m_client.IsLoaded(); }
 		public void Show() { m_client.ShowInterstitial(); }
+		public void Destroy() { m_client.DestroyInterstitial(); }
 
 		void IAdListener.FireAdLoaded() { }
 		void IAdListener.FireAdFailedToLoad(string message) { }
@@ -95,6 +96,10 @@ namespace GoogleMobileAds.Common
 			Engine.Post(1f, () => { Console.WriteLine("[ads] interstitial closed"); m_listener.FireAdClosed(); });
 		}
 
-		public void DestroyInterstitial() { m_loaded = false; }
+		public void DestroyInterstitial()
+		{
+			m_loaded = false;
+			Console.WriteLine("[ads] interstitial destroyed");
+		}
 	}
 }

@@ -61,6 +61,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_mouseUp; }
 		public static bool GetKey(KeyCode key) { return key != KeyCode.None && s_key == key; }
+		// a key the host sets lasts one frame: the frame it goes down
+		public static bool GetKeyDown(KeyCode key) { return GetKey(key); }
 	}
 
 	public enum RuntimePlatform { OSXEditor, IPhonePlayer, Android }
