@@ -627,8 +627,8 @@ public class MainController2 : MonoBehaviour {
 			Vector2 touchPosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 
 			float buttonScale =  1.1f;
-			Rect shareOnFbButton = new Rect(Screen.width * 0.25f - m_makeAnotherPhotoButton.width * 0.5f * m_scale * buttonScale, Screen.height - m_makeAnotherPhotoButton.height * 3.0f * m_scale * buttonScale, m_makeAnotherPhotoButton.width * m_scale * buttonScale, m_makeAnotherPhotoButton.height * m_scale * buttonScale * 2.0f);
-			if(shareOnFbButton.Contains(touchPosition) == true)
+			Rect makeAnotherPhotoButton = new Rect(Screen.width * 0.25f - m_makeAnotherPhotoButton.width * 0.5f * m_scale * buttonScale, Screen.height - m_makeAnotherPhotoButton.height * 3.0f * m_scale * buttonScale, m_makeAnotherPhotoButton.width * m_scale * buttonScale, m_makeAnotherPhotoButton.height * m_scale * buttonScale * 2.0f);
+			if(makeAnotherPhotoButton.Contains(touchPosition) == true)
 			{
 				if(PlayerPrefs.GetInt("unlock_gallery_inapp", 0) == 0)
 				{
@@ -1178,9 +1178,9 @@ public class MainController2 : MonoBehaviour {
 
 	private bool _CheckFbPermissions()
 	{
-		bool a = FacebookAndroid.getSessionPermissions().Contains("publish_stream");
-		bool b = FacebookAndroid.getSessionPermissions().Contains("publish_actions");
-		return (a == true && b == true);
+		bool publishStream = FacebookAndroid.getSessionPermissions().Contains("publish_stream");
+		bool publishActions = FacebookAndroid.getSessionPermissions().Contains("publish_actions");
+		return (publishStream == true && publishActions == true);
 	}
 
 	private void _loggedInToFacebookEvent()
