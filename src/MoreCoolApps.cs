@@ -99,7 +99,7 @@ public class MoreCoolApps : MonoBehaviour
 
 			if (Input.GetMouseButtonDown(0)) {
 				Vector2 pos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-				Rect r = new Rect(Screen.width - ((float)m_moreCoolAppsButton.width + 30) * m_scale * m_localSize, Screen.height - ((float)m_moreCoolAppsButton.height + 30) * m_scale * m_localSize, ((float)m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, ((float)m_moreCoolAppsButton.height + 20) * m_scale * m_localSize);
+				Rect r = new Rect(Screen.width - (m_moreCoolAppsButton.width + 30) * m_scale * m_localSize, Screen.height - (m_moreCoolAppsButton.height + 30) * m_scale * m_localSize, (m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, (m_moreCoolAppsButton.height + 20) * m_scale * m_localSize);
 				if (r.Contains(pos)) {
 					_EnterState(State.EXPANDING);
 				}
@@ -111,7 +111,7 @@ public class MoreCoolApps : MonoBehaviour
 
 			if (Input.GetMouseButtonDown(0)) {
 				Vector2 pos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-				Vector2 buttonBlankSize = new Vector2((float)m_moreCoolAppsButtonBlank.width, (float)m_moreCoolAppsButtonBlank.height);
+				Vector2 buttonBlankSize = new Vector2(m_moreCoolAppsButtonBlank.width, m_moreCoolAppsButtonBlank.height);
 				Rect bounds = new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.width * 0.9f, Screen.height * 0.9f);
 				Rect r = new Rect(bounds.x + bounds.width - buttonBlankSize.x * 0.5f, bounds.y, buttonBlankSize.x * 0.5f, m_closeButton.height * (buttonBlankSize.x * 0.5f / m_closeButton.width));
 				if( r.Contains( pos ) ) {
@@ -137,8 +137,8 @@ public class MoreCoolApps : MonoBehaviour
 		GUI.depth = -2;
 		switch(m_state) {
 		case State.IDLE:
-            GUIUtility.RotateAroundPivot(m_playWiggle?Mathf.Sin(Mathf.PI * Time.time * 10.0f) * 10.0f:0, new Vector2(Screen.width - ((float)m_moreCoolAppsButton.width * 0.5f + 20) * m_scale * m_localSize, Screen.height - ((float)m_moreCoolAppsButton.height * 0.5f + 20) * m_scale * m_localSize));
-			GUI.DrawTexture(new Rect(Screen.width - ((float)m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, Screen.height - ((float)m_moreCoolAppsButton.height + 20) * m_scale * m_localSize, (float)m_moreCoolAppsButton.width * m_scale * m_localSize, (float)m_moreCoolAppsButton.height * m_scale * m_localSize), m_moreCoolAppsButton);
+            GUIUtility.RotateAroundPivot(m_playWiggle?Mathf.Sin(Mathf.PI * Time.time * 10.0f) * 10.0f:0, new Vector2(Screen.width - (m_moreCoolAppsButton.width * 0.5f + 20) * m_scale * m_localSize, Screen.height - (m_moreCoolAppsButton.height * 0.5f + 20) * m_scale * m_localSize));
+			GUI.DrawTexture(new Rect(Screen.width - (m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, Screen.height - (m_moreCoolAppsButton.height + 20) * m_scale * m_localSize, m_moreCoolAppsButton.width * m_scale * m_localSize, m_moreCoolAppsButton.height * m_scale * m_localSize), m_moreCoolAppsButton);
 			GUI.matrix = Matrix4x4.identity;
 			break;
 		case State.EXPANDING:
@@ -167,22 +167,22 @@ public class MoreCoolApps : MonoBehaviour
 		GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), m_white);
 		GUI.color = Color.white;
 		
-		Vector2 buttonBlankSize = new Vector2((float)m_moreCoolAppsButtonBlank.width, (float)m_moreCoolAppsButtonBlank.height);
+		Vector2 buttonBlankSize = new Vector2(m_moreCoolAppsButtonBlank.width, m_moreCoolAppsButtonBlank.height);
 		Rect bounds = new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.width * 0.9f, Screen.height * 0.9f);
 		
 		if (animationVal < 1.0f) {
 			animationVal = Mathf.Sin(animationVal * Mathf.PI * 0.5f);
-			Rect fornat = new Rect(Screen.width - ((float)m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, Screen.height - ((float)m_moreCoolAppsButton.height + 20) * m_scale * m_localSize, (float)m_moreCoolAppsButton.width * m_scale * m_localSize, (float)m_moreCoolAppsButton.height * m_scale * m_localSize);
+			Rect buttonRect = new Rect(Screen.width - (m_moreCoolAppsButton.width + 20) * m_scale * m_localSize, Screen.height - (m_moreCoolAppsButton.height + 20) * m_scale * m_localSize, m_moreCoolAppsButton.width * m_scale * m_localSize, m_moreCoolAppsButton.height * m_scale * m_localSize);
 			Vector2 motionOffset = new Vector2(Mathf.Sin (animationVal * Mathf.PI) * -Screen.width * 0.4f, Mathf.Sin (animationVal * Mathf.PI) * -Screen.height * 0.4f);
 			
 			// Interpolate between the two rects, for the full screen rect.
-			bounds.x = motionOffset.x + fornat.x - (fornat.x - bounds.x) * animationVal;
-			bounds.y = motionOffset.y + fornat.y - (fornat.y - bounds.y) * animationVal;
-			bounds.width = fornat.width - (fornat.width - bounds.width) * animationVal;
-			bounds.height = fornat.height - (fornat.height - bounds.height) * animationVal;
+			bounds.x = motionOffset.x + buttonRect.x - (buttonRect.x - bounds.x) * animationVal;
+			bounds.y = motionOffset.y + buttonRect.y - (buttonRect.y - bounds.y) * animationVal;
+			bounds.width = buttonRect.width - (buttonRect.width - bounds.width) * animationVal;
+			bounds.height = buttonRect.height - (buttonRect.height - bounds.height) * animationVal;
 			
-			buttonBlankSize.x = fornat.width + (buttonBlankSize.x - fornat.width) * animationVal;
-			buttonBlankSize.y = fornat.height + (buttonBlankSize.y - fornat.height) * animationVal;
+			buttonBlankSize.x = buttonRect.width + (buttonBlankSize.x - buttonRect.width) * animationVal;
+			buttonBlankSize.y = buttonRect.height + (buttonBlankSize.y - buttonRect.height) * animationVal;
 			
 			GUIUtility.RotateAroundPivot(animationVal * 360.0f * 2.0f, new Vector2(bounds.x + bounds.width * 0.5f, bounds.y + bounds.height * 0.5f));       
 			
@@ -196,11 +196,11 @@ public class MoreCoolApps : MonoBehaviour
 		
 		// Draw the list.
 		GUI.color = new Color(0.9f, 0.9f, 0.9f, 1.0f);
-		_DrawTextureWithInsets(new Rect(bounds.x + bounds.width * 0.01f, bounds.y + bounds.height * 0.15f, bounds.width * 0.98f, bounds.height * 0.84f), new Vector2((float)m_listBackground.width, (float)m_listBackground.height), m_listBackground);
+		_DrawTextureWithInsets(new Rect(bounds.x + bounds.width * 0.01f, bounds.y + bounds.height * 0.15f, bounds.width * 0.98f, bounds.height * 0.84f), new Vector2(m_listBackground.width, m_listBackground.height), m_listBackground);
 		GUI.color = Color.white;
 		
 		// Draw the 'top title'.
-		Vector2 topTitleSize = new Vector2((float)m_topTitle.width * animationVal * 1.1f, (float)m_topTitle.height * animationVal * 1.1f);
+		Vector2 topTitleSize = new Vector2(m_topTitle.width * animationVal * 1.1f, m_topTitle.height * animationVal * 1.1f);
 		GUI.DrawTexture(new Rect(bounds.x + bounds.width * 0.5f - topTitleSize.x * 0.47f, bounds.y + bounds.height * 0.15f - topTitleSize.y, topTitleSize.x, topTitleSize.y), m_topTitle);
 		
 		if (animationVal < 1.0f) {
