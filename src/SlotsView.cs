@@ -99,11 +99,11 @@ public class SlotsView
         m_inAppPurchaseView.Initialize(monoBehaviourInstance);
         m_yourStatsView.Initialize(monoBehaviourInstance);
 
-        m_scale = (float)Screen.width / 768.0f;
+        m_scale = Screen.width / 768.0f;
         m_maxDragForClick = Screen.height * 0.02f;
         m_monoBehaviourInstance = monoBehaviourInstance;
 
-        EtceteraAndroidManager.alertButtonClickedEvent += new System.Action<string>(_AlertButtonClicked);
+        EtceteraAndroidManager.alertButtonClickedEvent += _AlertButtonClicked;
         
         _LoadUserData();
     }
@@ -197,14 +197,14 @@ public class SlotsView
     {
         SlotData selectedSlotData = (SlotData)m_slotData[m_selectedSlot];
 
-        bool addProductAfterSave = false;
+        bool addSlotAfterSave = false;
         if (selectedSlotData.status > 0)
         {
             GeneralAnalytics.Instance().OnPhotoOverwritten();
         }
         else
         {
-            addProductAfterSave = true;
+            addSlotAfterSave = true;
         }
 
         selectedSlotData.status = 1;
@@ -214,7 +214,7 @@ public class SlotsView
 
         _SaveUserData();
 
-        if (addProductAfterSave)
+        if (addSlotAfterSave)
         {
             _AddNewSlots(1);
         }
@@ -402,15 +402,15 @@ public class SlotsView
         if (m_state == State.ANIMATION_SCROLL_TO_END)
         {
             float animationProgress = (Time.time - m_stateStartTime) * 0.5f;
-            float easOutExpo = Mathf.Sin(animationProgress * Mathf.PI * 0.5f);
+            float easeOut = Mathf.Sin(animationProgress * Mathf.PI * 0.5f);
 
             if (animationProgress >= 1.0f)
             {
-                easOutExpo = 1.0f;
+                easeOut = 1.0f;
                 _EnterState(State.IDLE);
             }
 
-            m_scrollValueDestination = new Vector2(m_scrollAnimationInitialScroll + m_scrollAnimationDistance * easOutExpo, m_scrollValueDestination.y);
+            m_scrollValueDestination = new Vector2(m_scrollAnimationInitialScroll + m_scrollAnimationDistance * easeOut, m_scrollValueDestination.y);
 
             return;
         }
@@ -606,7 +606,7 @@ public class SlotsView
     {
         string url = "file://" + slotData.path;
 
-        WWW www = new WWW("file://" + slotData.path);
+        WWW www = new WWW(url);
         yield return www;
 
         if (!String.IsNullOrEmpty(www.error))
