@@ -78,16 +78,16 @@ public class Wobler_MainController : MonoBehaviour {
         m_initial3DQuadEulerRotation = m_3dQuad.transform.localEulerAngles;
         m_3dQuadMaterial = m_3dQuad.renderer.material;
 		
-		m_scale = (float)Screen.width / 1536.0f;
+		m_scale = Screen.width / 1536.0f;
 
         _EnterState(State.MAKE_PHOTO);
 	}
 
     private void _InitializeMaskQuads()
     {
-        foreach (GameObject gameObject in m_maskQuads)
+        foreach (GameObject quad in m_maskQuads)
         {
-            Destroy(gameObject);
+            Destroy(quad);
         }
 
         m_maskQuads.Clear();
@@ -96,14 +96,14 @@ public class Wobler_MainController : MonoBehaviour {
 
         for (int iMaskQuad = 0; iMaskQuad < m_maskCount; iMaskQuad++)
         {
-            GameObject tempObject = (GameObject)Instantiate(m_3dQuadPrefab, m_3dQuad.transform.position, m_3dQuad.transform.rotation);
+            GameObject maskQuad = (GameObject)Instantiate(m_3dQuadPrefab, m_3dQuad.transform.position, m_3dQuad.transform.rotation);
 
-            tempObject.transform.parent = m_3dQuad.transform;
-            tempObject.transform.localPosition = new Vector3(0.0f, 0.0f, iMaskQuad * (-0.01f));
+            maskQuad.transform.parent = m_3dQuad.transform;
+            maskQuad.transform.localPosition = new Vector3(0.0f, 0.0f, iMaskQuad * (-0.01f));
 
-            tempObject.transform.localScale = new Vector3(m_initialMaskSize - iMaskQuad * initialSizeSubstraction, (m_initialMaskSize - iMaskQuad * initialSizeSubstraction) / GetComponent<Camera>().aspect, m_initialMaskSize - iMaskQuad * initialSizeSubstraction);
+            maskQuad.transform.localScale = new Vector3(m_initialMaskSize - iMaskQuad * initialSizeSubstraction, (m_initialMaskSize - iMaskQuad * initialSizeSubstraction) / GetComponent<Camera>().aspect, m_initialMaskSize - iMaskQuad * initialSizeSubstraction);
 
-            m_maskQuads.Add(tempObject);
+            m_maskQuads.Add(maskQuad);
         }
 
         _EnableMaskQuads(false);
@@ -172,7 +172,6 @@ public class Wobler_MainController : MonoBehaviour {
             if (WebCamTexture.devices.Length > 1)
             {
                 float scaler = 2.0f;
-                float yOffset = 30.0f * m_scale * scaler + m_flipCameraButton.height * m_scale * scaler;
 
                 if ((new Rect(Screen.width - (m_flipCameraButton.width + 20.0f) * m_scale * scaler, 20.0f * m_scale * scaler, m_flipCameraButton.width * m_scale * scaler, m_flipCameraButton.height * m_scale * scaler)).Contains(pickPosition) == true)
                 {
@@ -203,12 +202,12 @@ public class Wobler_MainController : MonoBehaviour {
     {
         int iMaskQuad = 0;
 
-        foreach (GameObject gameObject in m_maskQuads)
+        foreach (GameObject quad in m_maskQuads)
         {
-            gameObject.transform.localPosition = Vector3.zero;
-            gameObject.transform.Translate(new Vector3(m_swingPosition.x * iMaskQuad * 0.3f, m_swingPosition.y * iMaskQuad * 0.3f, gameObject.transform.localPosition.z));
+            quad.transform.localPosition = Vector3.zero;
+            quad.transform.Translate(new Vector3(m_swingPosition.x * iMaskQuad * 0.3f, m_swingPosition.y * iMaskQuad * 0.3f, quad.transform.localPosition.z));
 
-            gameObject.transform.localEulerAngles = m_initial3DQuadEulerRotation;
+            quad.transform.localEulerAngles = m_initial3DQuadEulerRotation;
 
             iMaskQuad++;
 
@@ -216,7 +215,7 @@ public class Wobler_MainController : MonoBehaviour {
             {
                 m_inTheRing = false;
 
-                m_origin = Camera.main.ViewportToScreenPoint(new Vector3(m_swingPosition.x * iMaskQuad * 0.3f, m_swingPosition.y * iMaskQuad * 0.3f, gameObject.transform.localPosition.z));
+                m_origin = Camera.main.ViewportToScreenPoint(new Vector3(m_swingPosition.x * iMaskQuad * 0.3f, m_swingPosition.y * iMaskQuad * 0.3f, quad.transform.localPosition.z));
                 m_quadLength = m_origin.magnitude;
 
                 if (m_origin.magnitude > (Screen.width * 0.45f) && m_origin.magnitude < (Screen.width * 0.6f))
@@ -227,9 +226,9 @@ public class Wobler_MainController : MonoBehaviour {
             }
         }
 
-        float          timeLeft = Time.time - m_gameStartTime;
+        float          timeElapsed = Time.time - m_gameStartTime;
 
-        if (timeLeft > 30.0f)
+        if (timeElapsed > 30.0f)
         {
             _EnterState(State.FINISH);
         }
@@ -296,8 +295,6 @@ public class Wobler_MainController : MonoBehaviour {
 
 	private void	_OnGUI_PreTakingPhoto()
 	{
-        float scaler = Screen.width / (float)m_background.width;
-
         GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), m_background);
 
         if (WebCamTexture.devices.Length > 1)
