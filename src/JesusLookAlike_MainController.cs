@@ -169,7 +169,7 @@ public class JesusLookAlike_MainController : MonoBehaviour
 			{
 				// Toggles between 0 and 1. With a single camera, _InitializeWebcam falls back to
 				// 0.
-				m_webcamIndex = (int)(m_webcamIndex==1 ? 0 : 1);
+				m_webcamIndex = (m_webcamIndex==1 ? 0 : 1);
 				_InitializeWebcam();
 				return;
 			}
@@ -375,7 +375,7 @@ public class JesusLookAlike_MainController : MonoBehaviour
 		
 		for(int px=0; px<rpixels.Length; px++) 
 		{
-		    rpixels[px] = source.GetPixelBilinear(incX*((float)px%(float)targetWidth),incY*((float)Mathf.Floor(px/targetWidth)));
+		    rpixels[px] = source.GetPixelBilinear(incX*((float)px%(float)targetWidth),incY*(Mathf.Floor(px/targetWidth)));
 		}
 		
 		result.SetPixels(rpixels,0);
