@@ -105,21 +105,19 @@ public class NeuralNetwork
 			layerValues = new double[currentLayer.values.Length];
 
 			// Stride per node within the layer's values: its bias plus previous-layer weights.
-			int nextNodeIndex = previousNodeCount + 1;
+			int valuesPerNode = previousNodeCount + 1;
 
 			// go through this layers nodes
 			for(int m = 0; m < currentLayer.size; m++)
 				{
 				// === default begin
 				// add x0 value*1
-				double totalValueForNode = currentLayer.values[m * nextNodeIndex];
-
-				layerValues[m] = totalValueForNode;
+				layerValues[m] = currentLayer.values[m * valuesPerNode];
 
 				// add rest of different weightvalues
 				for(int l = 0; l < previousNodeCount; l++)
 					{
-					layerValues[m] += tempLayerValues[l] * currentLayer.values[m * nextNodeIndex + l + 1];
+					layerValues[m] += tempLayerValues[l] * currentLayer.values[m * valuesPerNode + l + 1];
 					}
 
 				// use sigmoid function on total value of node
