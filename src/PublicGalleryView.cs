@@ -334,11 +334,11 @@ public class PublicGalleryView
 						if(m_adminEnabled)
 						{
 							
-							Rect sampleRect = new Rect(Screen.width*0.5f - photoVectorResized.x*0.5f + Screen.width * m_focusedIndex - m_scrollFocusedValue.x,
+							Rect imageRect = new Rect(Screen.width*0.5f - photoVectorResized.x*0.5f + Screen.width * m_focusedIndex - m_scrollFocusedValue.x,
 															screen.y + screen.height*0.5f - photoVectorResized.y*0.5f - Screen.width*0.075f,
 															photoVectorResized.x, photoVectorResized.y);
-							Rect removeButtonRect = new Rect(sampleRect.x + sampleRect.width - m_removeButton.width*0.75f*m_scale, 
-												sampleRect.y - m_removeButton.width*0.25f*m_scale, 
+							Rect removeButtonRect = new Rect(imageRect.x + imageRect.width - m_removeButton.width*0.75f*m_scale, 
+												imageRect.y - m_removeButton.width*0.25f*m_scale, 
 												m_removeButton.width*m_scale, m_removeButton.height*m_scale);
 							if(removeButtonRect.Contains(inputPosition))
 							{
@@ -447,8 +447,8 @@ public class PublicGalleryView
 						_DrawTextureWithInsets(r, new Vector2(m_focusBg.width*0.5f, m_focusBg.height*0.5f), m_focusBg);
 						
 						GUI.color = new Color(0.3137255f, 0.3137255f, 0.3137255f, 1);
-						Rect sampleRect = new Rect(r.x + r.height*0.02f, r.y + r.height*0.02f, r.width - r.height*0.04f, r.height*0.96f);
-						GUI.DrawTexture(sampleRect, m_white);
+						Rect imageRect = new Rect(r.x + r.height*0.02f, r.y + r.height*0.02f, r.width - r.height*0.04f, r.height*0.96f);
+						GUI.DrawTexture(imageRect, m_white);
 						GUI.color = Color.white;
 			
 						float scale = m_scale*0.3f;
@@ -467,15 +467,15 @@ public class PublicGalleryView
 						_DrawTextureWithInsets(r, new Vector2(m_focusBg.width*0.5f, m_focusBg.height*0.5f), m_focusBg);
 				
 						GUI.color = Color.white;
-						Rect sampleRect = new Rect(r.x + r.height*0.02f, r.y + r.height*0.02f, r.width - r.height*0.04f, r.height*0.96f);
-						GUI.DrawTexture(sampleRect, imageNode.image);
+						Rect imageRect = new Rect(r.x + r.height*0.02f, r.y + r.height*0.02f, r.width - r.height*0.04f, r.height*0.96f);
+						GUI.DrawTexture(imageRect, imageNode.image);
 				
-						GUI.DrawTexture(new Rect(sampleRect.x + sampleRect.width - m_likeShadow.width*m_scale, sampleRect.y + sampleRect.height - m_likeShadow.height*m_scale, 
+						GUI.DrawTexture(new Rect(imageRect.x + imageRect.width - m_likeShadow.width*m_scale, imageRect.y + imageRect.height - m_likeShadow.height*m_scale, 
 										m_likeShadow.width*m_scale, m_likeShadow.height*m_scale), m_likeShadow);
 						
 						float scale = m_scale*0.4f;
 						
-						GUI.DrawTexture(new Rect(sampleRect.x + sampleRect.width - m_likeIcon.width*scale*1.2f, sampleRect.y + sampleRect.height - m_likeIcon.height*scale*2.1f, 
+						GUI.DrawTexture(new Rect(imageRect.x + imageRect.width - m_likeIcon.width*scale*1.2f, imageRect.y + imageRect.height - m_likeIcon.height*scale*2.1f, 
 										m_likeIcon.width*scale, m_likeIcon.height*scale), m_likeIcon);
 						
 						scale = m_scale;
@@ -484,8 +484,8 @@ public class PublicGalleryView
 						GUI.skin.font = m_likeFont;
 						GUI.skin.label.alignment = TextAnchor.MiddleCenter;
 						
-						GUI.Label(new Rect((sampleRect.x + sampleRect.width - m_likeIcon.width*scale*0.4f*1.7f) * scaleInv, 
-										(sampleRect.y + sampleRect.height - m_likeIcon.height*scale*0.4f*1.1f) * scaleInv, 
+						GUI.Label(new Rect((imageRect.x + imageRect.width - m_likeIcon.width*scale*0.4f*1.7f) * scaleInv, 
+										(imageRect.y + imageRect.height - m_likeIcon.height*scale*0.4f*1.1f) * scaleInv, 
 										m_likeIcon.width*2*0.4f, m_likeIcon.height*0.4f), imageNode.likes.ToString());
 						
 						GUI.matrix = Matrix4x4.identity;
@@ -536,7 +536,7 @@ public class PublicGalleryView
 			{
 				DownloadedImageNode imageNode = (DownloadedImageNode)m_downloadedImageList[i];
 				
-				Rect sampleRect = new Rect(screen.x + screen.width * 0.5f - (photoVectorResized.x * 0.5f) + screen.width * i - m_scrollFocusedValue.x,
+				Rect imageRect = new Rect(screen.x + screen.width * 0.5f - (photoVectorResized.x * 0.5f) + screen.width * i - m_scrollFocusedValue.x,
 						screen.y + screen.height * 0.5f - (photoVectorResized.y * 0.5f) - screen.width*0.075f,
 							photoVectorResized.x, photoVectorResized.y);
 				
@@ -554,8 +554,8 @@ public class PublicGalleryView
 					Vector2 imagePosition = new Vector2(m_currentViewRect.x + m_currentViewRect.height * 0.05f + (i * (m_currentViewRect.height * 0.65f)) - m_scrollValue.x, m_currentViewRect.y + m_currentViewRect.height * 0.05f);
 					Vector2 imageSize = new Vector2((m_currentViewRect.height * 0.9f * 2/3.0f), m_currentViewRect.height * 0.9f);
 					
-					sampleRect = new Rect(imagePosition.x + (sampleRect.x - imagePosition.x)*animTransit,
-											imagePosition.y + (sampleRect.y - imagePosition.y)*animTransit,
+					imageRect = new Rect(imagePosition.x + (imageRect.x - imagePosition.x)*animTransit,
+											imagePosition.y + (imageRect.y - imagePosition.y)*animTransit,
 											imageSize.x + (photoVectorResized.x - imageSize.x)*animTransit,
 											imageSize.y + (photoVectorResized.y - imageSize.y)*animTransit);
 					
@@ -583,7 +583,7 @@ public class PublicGalleryView
 				else if(imageNode.image == null && imageNode.imageDownloading == true)
 				{
 					GUI.color = new Color(0.1f, 0.1f, 0.1f, 1);
-					GUI.DrawTexture(sampleRect, m_white);
+					GUI.DrawTexture(imageRect, m_white);
 					
 					GUI.color = Color.white;
 		
@@ -598,14 +598,14 @@ public class PublicGalleryView
 				else
 				{
 					imageNode.imageDrawnThisFrame = true;
-					GUI.DrawTexture(sampleRect, imageNode.image);
+					GUI.DrawTexture(imageRect, imageNode.image);
 			
-					GUI.DrawTexture(new Rect(sampleRect.x + sampleRect.width - m_likeShadow.width*m_scale, sampleRect.y + sampleRect.height - m_likeShadow.height*m_scale, 
+					GUI.DrawTexture(new Rect(imageRect.x + imageRect.width - m_likeShadow.width*m_scale, imageRect.y + imageRect.height - m_likeShadow.height*m_scale, 
 									m_likeShadow.width*m_scale, m_likeShadow.height*m_scale), m_likeShadow);
 					
 					scale = m_scale*0.4f;
 					
-					GUI.DrawTexture(new Rect(sampleRect.x + sampleRect.width - m_likeIcon.width*scale*1.2f, sampleRect.y + sampleRect.height - m_likeIcon.height*scale*2.1f, 
+					GUI.DrawTexture(new Rect(imageRect.x + imageRect.width - m_likeIcon.width*scale*1.2f, imageRect.y + imageRect.height - m_likeIcon.height*scale*2.1f, 
 									m_likeIcon.width*scale, m_likeIcon.height*scale), m_likeIcon);
 					
 					scale = m_scale;
@@ -615,15 +615,15 @@ public class PublicGalleryView
 					GUI.skin.font = m_likeFont;
 					GUI.skin.label.alignment = TextAnchor.LowerRight;
 					
-					GUI.Label(new Rect(sampleRect.x * scaleInv, sampleRect.y * scaleInv, 
-									(sampleRect.width - m_likeIcon.width*scale*0.2f) * scaleInv, (sampleRect.height - m_likeIcon.width*scale*0.0f) * scaleInv), imageNode.likes.ToString());
+					GUI.Label(new Rect(imageRect.x * scaleInv, imageRect.y * scaleInv, 
+									(imageRect.width - m_likeIcon.width*scale*0.2f) * scaleInv, (imageRect.height - m_likeIcon.width*scale*0.0f) * scaleInv), imageNode.likes.ToString());
 					
 					GUI.matrix = Matrix4x4.identity;
 					
 					if(m_adminEnabled)
 					{
-						GUI.DrawTexture(new Rect(sampleRect.x + sampleRect.width - m_removeButton.width*0.75f*m_scale, 
-											sampleRect.y - m_removeButton.width*0.25f*m_scale, 
+						GUI.DrawTexture(new Rect(imageRect.x + imageRect.width - m_removeButton.width*0.75f*m_scale, 
+											imageRect.y - m_removeButton.width*0.25f*m_scale, 
 											m_removeButton.width*m_scale, m_removeButton.height*m_scale), m_removeButton);
 					}
 					
