@@ -707,7 +707,7 @@ public class MainController2 : MonoBehaviour {
 		Vector2 v = Vector2.zero;
 		foreach (Touch t in Input.touches)
 			v += t.position;
-		v = v / ((float)Input.touchCount);
+		v = v / Input.touchCount;
 		return v;
 	}
 	
