@@ -61,7 +61,7 @@ public class JesusLookAlike_MainController : MonoBehaviour
 		
 		FacebookManager.sessionOpenedEvent += _loggedInToFacebookEvent;
 		FacebookManager.reauthorizationSucceededEvent += _reauthorizationToFacebookSucceededEvent;
-		FacebookManager.loginFailedEvent += _loginToFacebookFailedEvent;;
+		FacebookManager.loginFailedEvent += _loginToFacebookFailedEvent;
 		FacebookManager.dialogCompletedWithUrlEvent += _dialogCompletedWithUrlEvent;
 		FacebookManager.dialogFailedEvent += _dialogFailedEvent;
 		
