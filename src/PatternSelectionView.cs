@@ -339,7 +339,7 @@ public class PatternSelectionView
 				
 				// Draw pattern texture.
 				Vector2 drawSize = TextureResize.ResizeToMaxSize(viewItemSize, new Vector2(m_patterns[itemIndex].texture.width, m_patterns[itemIndex].texture.height));
-				GUI.DrawTexture(new Rect(itemPosition.x - drawSize.x * 0.5f, itemPosition.y - drawSize.y * 0.5f, drawSize.x, drawSize.y), m_patterns[p * m_itemsPerPage + i].texture);
+				GUI.DrawTexture(new Rect(itemPosition.x - drawSize.x * 0.5f, itemPosition.y - drawSize.y * 0.5f, drawSize.x, drawSize.y), m_patterns[itemIndex].texture);
 				
 				GUI.color = new Color(1.0f, 1.0f, 1.0f, alpha);
 				
