@@ -762,11 +762,11 @@ public class PublicGalleryView
 		if(m_state == State.SHARING_ON_FB)
 		{
 			_EnterState(State.IDLE);
-			string s = "Problem occured while logging into your Facebook account: Error description: " + error;
+			string message = "Problem occured while logging into your Facebook account: Error description: " + error;
 			#if UNITY_ANDROID
-		        EtceteraAndroid.showAlert("Error", s, "OK");
+		        EtceteraAndroid.showAlert("Error", message, "OK");
 			#elif UNITY_IPHONE
-				InterceptedMessageBox messageBox = new InterceptedMessageBox("Error", s);
+				InterceptedMessageBox messageBox = new InterceptedMessageBox("Error", message);
 			    messageBox.SetButtons(new string[]{"OK"});
 				EtceteraBinding.setHitButtonCallback(messageBox.onButtonPressed);
 				MessageBoxCollection.instance.Add(messageBox);
